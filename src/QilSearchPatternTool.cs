@@ -1,0 +1,389 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using JczTools;
+
+namespace QImageLib
+{
+    //保存的参数文件的头
+    struct SearchToolParamFileHead
+    {
+        public int nVersion;
+        public int nMaxSearchCount;
+        public double fMinAng;
+        public double fMaxAng;
+        public double fMinScale;
+        public double fMaxScale;
+        public double fMinScore;
+        public int nSearchSpeed;
+        public int nSearchAcuracy;
+
+        public double fTrainPatternOriginX;
+        public double fTrainPatternOriginY;
+        public double fTrainPatternOriginAxisLenX;
+        public double fTrainPatternOriginAxisLenY;
+        public double fTrainPatternOriginAxisAng;
+
+        public double fTrainRectX;
+        public double fTrainRectY;
+        public double fTrainRectW;
+        public double fTrainRectH;
+        public double fTrainRectAng;
+
+        public double fSearchRegionRectX;
+        public double fSearchRegionRectY;
+        public double fSearchRegionRectW;
+        public double fSearchRegionRectH;
+
+        /// <summary>
+        /// Byte offsets from the start of the file; 0 means the section is absent.
+        /// </summary>
+        public int nOffsetTrainImage;
+        public int nOffsetTrainContour;
+        public int nOffsetPatternParam;
+        public int nReserved3;
+
+        public double fReserved1;
+        public double fReserved2;
+        public double fReserved3;
+        public SearchToolParamFileHead(int nVer)
+        {
+            // Defaults: angles in degrees within ±10, scale from 90 to 110, minimum score 50.
+            nVersion = nVer;
+            nMaxSearchCount = 1;
+            fMinAng = -10.0;
+            fMaxAng = 10.0;
+            fMinScale = 90.0;
+            fMaxScale = 110.0;
+            fMinScore = 50.0;
+            nSearchSpeed = 0;
+            nSearchAcuracy = 0;
+            fTrainPatternOriginX = 0.0;
+            fTrainPatternOriginY = 0.0;
+            fTrainPatternOriginAxisLenX = 1.0;
+            fTrainPatternOriginAxisLenY = 1.0;
+            fTrainPatternOriginAxisAng = 0.0;
+            fTrainRectX = 0.0;
+            fTrainRectY = 0.0;
+            fTrainRectW = 100.0;
+            fTrainRectH = 100.0;
+            fTrainRectAng = 0.0;
+            fSearchRegionRectX = 0.0;
+            fSearchRegionRectY = 0.0;
+            fSearchRegionRectW = 1000.0;
+            fSearchRegionRectH = 1000.0;
+            nOffsetTrainImage = 0;
+            nOffsetTrainContour = 0;
+            nOffsetPatternParam = 0;
+            nReserved3 = 0;
+            fReserved1 = 0.0;
+            fReserved2 = 0.0;
+            fReserved3 = 0.0;
+        }
+    };
+
+    //保存的模板参数
+    struct SearchToolPatternParam
+    {
+        public QilSearchPatternTool.QilPatternType PatternType;
+        public QilDll.QIL_POINTF m_ptBase;
+        public double m_dParam1;
+        public double m_dParam2;
+        public double m_dParam3;
+        public double m_dParam4;
+        public int nReserved1;
+        public int nReserved2;
+        public int nReserved3;
+        public double fReserved1;
+        public double fReserved2;
+        public double fReserved3;
+        public SearchToolPatternParam(QilSearchPatternTool.QilPatternType pt)
+        {            
+            PatternType = pt;
+            m_ptBase.x = 0.0;
+            m_ptBase.y = 0.0;
+            m_dParam1 = 50.0;
+            m_dParam2 = 50.0;
+            m_dParam3 = 10.0;
+            m_dParam4 = 10.0;
+            nReserved1 = 0;
+            nReserved2 = 0;
+            nReserved3 = 0;
+            fReserved1 = 0.0;
+            fReserved2 = 0.0;
+            fReserved3 = 0.0;
+            
+        }
+    };
+
+    public partial class QilSearchPatternTool : IDisposable
+    {
+        [DllImport("BitDotNetLic.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern int Bit_CheckSerialNum(int p0);
+        [DllImport("BitDotNetLic-x64.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern int Bit_CheckSerialNum_x64(int p0);
+
+        public enum QilPatternType
+        {
+            Circle,
+            Cross,
+            Rectangle,
+            /// <summary>
+            /// Edge has an explicit value of 10 and is stored in files as that number, so
+            /// renumbering breaks saved files.
+            /// </summary>
+            Edge = 10
+        };
+        
+
+        QilDll.QIL_ID m_toolId;
+
+        /// <summary>
+        /// Releases the native tool if Dispose has not already done so; resetting the id keeps the
+        /// release to once.
+        /// </summary>
+        ~QilSearchPatternTool()
+        {
+            if (m_toolId != QilDll.QIL_ID.Q_INVALID)
+            {
+                QilDll.QIL_FreeSearchTool(m_toolId);
+                m_toolId = QilDll.QIL_ID.Q_INVALID;
+            }
+        }
+
+        bool m_bEnabelAffineRect = false;
+        public bool EnabelAffineRect
+        {
+            get { return m_bEnabelAffineRect; }
+            set { m_bEnabelAffineRect = value; }
+        }
+
+        public double MinSearchAngle { get; set; }
+
+        public double MaxSearchAngle { get; set; }
+
+        public double MaxSearchScale { get; set; }
+
+        public double MinSearchScale { get; set; }
+
+        public int MaxSearchCount { get; set; }
+
+        public double MinSearchScore { get; set; }
+
+        public int SearchSpeed { get; set; }
+
+        public int SearchAcuracy { get; set; }
+
+        /// <summary>
+        /// Asks the native tool each time; only the type is returned and the other values are
+        /// dropped.
+        /// </summary>
+        public QilPatternType PatternType { 
+            get 
+            {
+                QilPatternType pt = QilPatternType.Circle;
+                QilDll.QIL_POINTF pf = new QilDll.QIL_POINTF();
+                double d1 = 0.0;
+                double d2 = 0.0;
+                double d3 = 0.0;
+                double d4 = 0.0;
+                GetPatternParam(ref pt, ref pf, ref d1, ref d2, ref d3, ref d4);
+                return pt;
+            }
+        }
+
+        /// <summary>
+        /// Layout: head, then the pattern param, then the train image if any, then the contour if
+        /// any. Returns false when no native tool exists.
+        /// </summary>
+        public bool SaveParamToFile(string strFile)
+        {
+            if (m_toolId == QilDll.QIL_ID.Q_INVALID)
+                return false;
+
+            try
+            {
+                SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
+                QilDll.QIL_SearchToolGetParam(m_toolId,
+                                              ref head.nMaxSearchCount,
+                                              ref head.fMinAng, ref head.fMaxAng,
+                                              ref head.fMinScale, ref head.fMaxScale,
+                                              ref head.fMinScore, ref head.nSearchSpeed,
+                                              ref head.nSearchAcuracy);
+
+                QilDll.QIL_POINTF pf = new QilDll.QIL_POINTF();
+                GetTrainOrigin(ref pf, ref head.fTrainPatternOriginAxisLenX, ref head.fTrainPatternOriginAxisLenY, ref head.fTrainPatternOriginAxisAng);
+                head.fTrainPatternOriginX = pf.x;
+                head.fTrainPatternOriginY = pf.y;
+
+                QilDll.QIL_RECTF rc = GetTrainRect();
+                head.fTrainRectX = rc.x;
+                head.fTrainRectY = rc.y;
+                head.fTrainRectW = rc.w;
+                head.fTrainRectH = rc.h;
+
+                rc = GetSearchRect();
+                head.fSearchRegionRectX = rc.x;
+                head.fSearchRegionRectY = rc.y;
+                head.fSearchRegionRectW = rc.w;
+                head.fSearchRegionRectH = rc.h;
+
+                QilPatternType pt = QilPatternType.Circle;
+                QilDll.QIL_POINTF pf1 = new QilDll.QIL_POINTF();
+                double dParam1 = 10.0;
+                double dParam2 = 10.0;
+                double dParam3 = 10.0;
+                double dParam4 = 10.0;
+                GetPatternParam(ref pt, ref pf1, ref dParam1, ref dParam2, ref dParam3, ref dParam4);
+                SearchToolPatternParam ptp = new SearchToolPatternParam(QilPatternType.Circle);
+                ptp.PatternType = pt;
+                ptp.m_ptBase = pf1;
+                ptp.m_dParam1 = dParam1;
+                ptp.m_dParam2 = dParam2;
+                ptp.m_dParam3 = dParam3;
+                ptp.m_dParam4 = dParam4;
+                
+                // The pattern param always directly follows the head.
+                head.nOffsetPatternParam = Marshal.SizeOf(head);
+
+                QilDll.QIL_ID idTemp = GetTrainImage();
+                // The image follows head plus param, e.g. for a 200-byte head and a 100-byte param
+                // it starts at 300.
+                if (idTemp != QilDll.QIL_ID.Q_INVALID)
+                    head.nOffsetTrainImage = Marshal.SizeOf(head) + Marshal.SizeOf(ptp);
+                else
+                    head.nOffsetTrainImage = 0;
+                byte[] btwriteHead = QConvert.StructToBytes(head);
+                // OpenOrCreate does not truncate, so bytes from a longer older file remain after
+                // the new data.
+                FileStream fs = File.Open(strFile, FileMode.OpenOrCreate);
+                fs.Write(btwriteHead, 0, btwriteHead.Length);
+                btwriteHead = QConvert.StructToBytes(ptp);
+                fs.Write(btwriteHead, 0, btwriteHead.Length);
+                if (idTemp != QilDll.QIL_ID.Q_INVALID)
+                {
+                    QilDll.QIL_SaveImageToFile(idTemp, fs);
+                }
+
+                if (GetTrainEdgeContour() != QilDll.QIL_ID.Q_INVALID)
+                {
+                    // The contour offset is only known after the image has been written, so the
+                    // head is written again with it and the stream then returns to the end.
+                    long offset = fs.Position;
+                    head.nOffsetTrainContour = (int)offset;
+                    fs.Seek(0, SeekOrigin.Begin);
+                    btwriteHead = QConvert.StructToBytes(head);
+                    fs.Write(btwriteHead, 0, btwriteHead.Length);
+                    fs.Seek(offset, SeekOrigin.Begin);
+                    QilDll.QIL_SaveContourToFile(GetTrainEdgeContour(), fs);
+                }
+
+                fs.Close();
+                return true;
+            }
+            catch(Exception ex)
+            {
+                // Any failure is shown to the user and reported as false; the stream is not closed
+                // on this path.
+                MessageBox.Show(ex.ToString());
+                return false;
+            }
+        }
+
+
+        /// <summary>
+        /// Reads the head, rejects any version other than 1000, then restores each section by its
+        /// offset.
+        /// </summary>
+        public bool LoadParamFromFile(string strFile)
+        {
+            if (m_toolId == QilDll.QIL_ID.Q_INVALID)
+                return false;
+            try
+            {
+                SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
+                byte[] btreadHead = new byte[Marshal.SizeOf(head)];
+                FileStream fs = File.Open(strFile, FileMode.Open);
+                fs.Read(btreadHead, 0, btreadHead.Length);
+                head = (SearchToolParamFileHead)(QConvert.BytesToStruct(btreadHead, typeof(SearchToolParamFileHead)));
+                if (head.nVersion != 1000)
+                {
+                    fs.Close();
+                    return false;
+                }
+                // A zero image offset clears the train image.
+                if (head.nOffsetTrainImage > 0)
+                {
+                    fs.Seek(head.nOffsetTrainImage, SeekOrigin.Begin);
+                    QilDll.QIL_ID idTemp = QilDll.QIL_ID.Q_INVALID;
+                    QilDll.QIL_LoadImageFromFile(ref idTemp, fs);
+                    SetTrainImage(idTemp);
+                }
+                else
+                    SetTrainImage(QilDll.QIL_ID.Q_INVALID);
+                QilDll.QIL_SearchToolSetParam(m_toolId, 
+                                              head.nMaxSearchCount, 
+                                              head.fMinAng, head.fMaxAng, 
+                                              head.fMinScale, head.fMaxScale, 
+                                              head.fMinScore, head.nSearchSpeed, 
+                                              head.nSearchAcuracy);
+
+                QilDll.QIL_POINTF pf = new QilDll.QIL_POINTF();
+                pf.x = head.fTrainPatternOriginX;
+                pf.y = head.fTrainPatternOriginY;
+                SetTrainOrigin(pf, head.fTrainPatternOriginAxisLenX, head.fTrainPatternOriginAxisLenY, head.fTrainPatternOriginAxisAng);
+
+                QilDll.QIL_RECTF rc = new QilDll.QIL_RECTF();
+                rc.x = head.fTrainRectX;
+                rc.y = head.fTrainRectY;
+                rc.w = head.fTrainRectW;
+                rc.h = head.fTrainRectH;
+                SetTrainRect(rc);
+
+                rc.x = head.fSearchRegionRectX;
+                rc.y = head.fSearchRegionRectY;
+                rc.w = head.fSearchRegionRectW;
+                rc.h = head.fSearchRegionRectH;
+                SetSearchRect(rc);
+
+                SearchToolPatternParam ptp;
+                // Files with no param offset fall back to an Edge pattern with default values.
+                if (head.nOffsetPatternParam > 0)
+                {
+                    ptp = new SearchToolPatternParam();
+                    btreadHead = new byte[Marshal.SizeOf(ptp)];
+                    fs.Seek(head.nOffsetPatternParam, SeekOrigin.Begin);
+                    fs.Read(btreadHead, 0, btreadHead.Length);
+                    ptp = (SearchToolPatternParam)(QConvert.BytesToStruct(btreadHead, typeof(SearchToolPatternParam)));
+                    SetPatternParam(ptp.PatternType, ptp.m_ptBase, ptp.m_dParam1, ptp.m_dParam2, ptp.m_dParam3, ptp.m_dParam4);
+                }
+                else
+                    SetPatternParam(QilPatternType.Edge, new QilDll.QIL_POINTF(), 50.0, 50.0, 10.0, 10.0);
+
+                if (head.nOffsetTrainContour > 0)
+                {
+                    fs.Seek(head.nOffsetTrainContour, SeekOrigin.Begin);
+                    QilDll.QIL_ID idc = QilDll.QIL_ID.Q_INVALID; ;
+                    QilDll.QIL_ReadContourFromFile(ref idc, fs);
+                    // Train runs before the stored contour is set, so the loaded contour takes the
+                    // place of the one produced by training.
+                    if (idc != QilDll.QIL_ID.Q_INVALID)
+                    {
+                        Train();
+                        SetTrainEdgeContour(idc);
+                    }
+                }
+                else
+                    Train();
+                fs.Close();
+                return true;
+            }
+            catch(Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+                return false;
+            }
+        }
+    };
+}
