@@ -1,6 +1,8 @@
+using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using JczTools;
 
 namespace QImageLib
 {
@@ -37,5 +39,29 @@ namespace QImageLib
         }
 
         QilCalibrateTool m_saveCalibrateTool;
+
+        public FormCalibrateTool()
+        {
+            InitializeComponent();
+        }
+
+        // Keeps a copy of the tool for Cancel to put back.
+        private void FormCalibrateTool_Load(object sender, EventArgs e)
+        {
+            Text = QLangFile.Str("CALIBRATION", "Calibration");
+            buttonOK.Text = QLangFile.Str("IDOK", "OK");
+            buttonCancel.Text = QLangFile.Str("IDCANCEL", "Cancel");
+            if (null != Tool)
+            {
+                m_saveCalibrateTool = new QilCalibrateTool();
+                m_saveCalibrateTool.CopyFrom(Tool);
+            }
+        }
+
+        private void FormCalibrateTool_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (DialogResult != DialogResult.OK && null != m_saveCalibrateTool)
+                Tool.CopyFrom(m_saveCalibrateTool);
+        }
     };
 }

@@ -55,6 +55,11 @@ namespace QImageLib
             set { strUnit = value; }
         }
 
+        public FormCameraCor()
+        {
+            InitializeComponent();
+        }
+
         private void FormCameraCor_Load(object sender, EventArgs e)
         {
             try
@@ -108,5 +113,36 @@ namespace QImageLib
             buttonCancel.Left = (this.Width / 2) + 30;
         }
 
+        // Reads the box back, then sets the camera scale to the typed size over the box size; a
+        // number that does not parse, or no camera, keeps the form open.
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                QilDll.QIL_RECTF BoxRect = new QilDll.QIL_RECTF();
+                if (qilDisplay1.InteractiveGraphicsGetRect("RECT", ref BoxRect))
+                {
+                    m_dSelRectX = BoxRect.x;
+                    m_dSelRectY = BoxRect.y;
+                    m_dSelRectWidth = BoxRect.w;
+                    m_dSelRectHeight = BoxRect.h;
+                }
+                double dw = cqLabelTextBox1.GetValue();
+                double dh = cqLabelTextBox2.GetValue();
+                m_camera.ScaleX = dw / m_dSelRectWidth;
+                m_camera.ScaleY = dh / m_dSelRectHeight;
+                DialogResult = DialogResult.OK;
+            }
+            catch { }
+        }
+
+        private void buttonCali_Click(object sender, EventArgs e)
+        {
+            using (FormCalibrateTool dlg = new FormCalibrateTool())
+            {
+                dlg.Tool = m_toolCalibrate;
+                dlg.ShowDialog(this);
+            }
+        }
     }
 }

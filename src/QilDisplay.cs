@@ -10,6 +10,13 @@ using JczTools;
 
 namespace QImageLib
 {
+    public delegate void OnDelegateDisplayPickBoxChanged(QilDll.QIL_RECTF rcBox);
+    public delegate void OnDisplayMouseMove(double dX, double dY);
+    public delegate void On_DelegateContourDrag(QilDll.QIL_ID idContour, double dOffsetX, double dOffsetY);
+    public delegate void OnDelegateDragStart(string strTag);
+    public delegate void OnDelegateDraging(string strTag, QilDll.QIL_RECTF rc);
+    public delegate void OnDelegateDragEnd(string strTag, QilDll.QIL_RECTF rc);
+
     //============================================================================
     //
     //  display element.
@@ -52,7 +59,16 @@ namespace QImageLib
         public OnDelegateDragStart m_DelegateDragStart = null;
         public OnDelegateDraging m_DelegateDraging = null;
         public OnDelegateDragEnd m_DelegateDragEnd = null;
+        QilDll.QIL_ID m_idImage;
+        string m_strDragTag;
         #endregion
+
+        public QilDisplay()
+        {
+            InitializeComponent();
+            m_idDisplay = QilDll.QIL_AllocDisplay();
+            m_nFrameUpdateTime = 100;
+        }
 
         /// <summary>
         /// Guards QilDisplay_Paint against re-entry; set only for the span of one native draw.
@@ -102,7 +118,7 @@ namespace QImageLib
         public int FrameUpdateTime { get { return m_nFrameUpdateTime; } set { m_nFrameUpdateTime = value; } }
         public int CurMouseState { get { return m_nCurMouseState; } }
         public QilDll.QIL_ID DisplayID { get { return m_idDisplay; } }
-        public QilDll.QIL_ID Image{ get; set; }
+        public QilDll.QIL_ID Image{ get { return m_idImage; } set { m_idImage = value; QilDll.QIL_DisplaySetImage(m_idDisplay, value); Invalidate(); } }
         /// <summary>
         /// Each read asks the native layer for a new copy, so every use yields a separate image id.
         /// </summary>
@@ -146,6 +162,199 @@ namespace QImageLib
             catch 
             { }
         }
-        
+
+        /// <summary>
+        /// Shows a camera frame now, then one every FrameUpdateTime ms on this control's thread.
+        /// </summary>
+        public void StartLive()
+        {
+            StopLive();
+            m_timerShow = new System.Timers.Timer(m_nFrameUpdateTime);
+            m_timerShow.SynchronizingObject = this;
+            m_timerShow.Elapsed += new ElapsedEventHandler(m_timerShow_Elapsed);
+            m_timerShow_Elapsed(null, null);
+            m_timerShow.Start();
+        }
+
+        public void StopLive()
+        {
+            if (null != m_timerShow)
+                m_timerShow.Dispose();
+            m_timerShow = null;
+        }
+
+        private void m_timerShow_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            QilDll.QIL_ID idFrame = m_cameraCur.Grab();
+            QilDll.QIL_DisplaySetImage(m_idDisplay, idFrame);
+            QilDll.QIL_FreeImage(idFrame);
+            Invalidate();
+        }
+
+        public void StaticGraphicsClear()
+        {
+            QilDll.QIL_DisplayClearGraphics(m_idDisplay);
+            Invalidate();
+        }
+
+        // The rect turned by dAngle degrees about its centre.
+        public void StaticGraphicsAddRectAffine(QilDll.QIL_RECTF rc, double dAngle, Color color)
+        {
+            QilDll.QIL_POINTF[] pts = new QilDll.QIL_POINTF[5];
+            for (int i = 0; i < 5; i++)
+            {
+                double dX = (i == 1 || i == 2 ? 0.5 : -0.5) * rc.w;
+                double dY = (i == 2 || i == 3 ? 0.5 : -0.5) * rc.h;
+                pts[i].x = rc.x + rc.w / 2 + dX * Math.Cos(dAngle * Math.PI / 180) - dY * Math.Sin(dAngle * Math.PI / 180);
+                pts[i].y = rc.y + rc.h / 2 + dX * Math.Sin(dAngle * Math.PI / 180) + dY * Math.Cos(dAngle * Math.PI / 180);
+            }
+            QilDll.QIL_DisplayAddPolyline(m_idDisplay, pts, color);
+            Invalidate();
+        }
+
+        // Two axis lines from the origin, X at dAngle degrees and Y at right angles to it.
+        public void StaticGraphicsAddAxisXY(QilDll.QIL_POINTF ptOrigin, double dLenX, double dLenY, double dAngle, Color color)
+        {
+            double dCos = Math.Cos(dAngle * Math.PI / 180);
+            double dSin = Math.Sin(dAngle * Math.PI / 180);
+            QilDll.QIL_POINTF ptX = new QilDll.QIL_POINTF { x = ptOrigin.x + dLenX * dCos, y = ptOrigin.y + dLenX * dSin };
+            QilDll.QIL_POINTF ptY = new QilDll.QIL_POINTF { x = ptOrigin.x - dLenY * dSin, y = ptOrigin.y + dLenY * dCos };
+            QilDll.QIL_DisplayAddPolyline(m_idDisplay, new QilDll.QIL_POINTF[] { ptX, ptOrigin, ptY }, color);
+            Invalidate();
+        }
+
+        public void RefreshCenterLine(bool bShow, bool bDash, Color color)
+        {
+            QilDll.QIL_DisplaySetCenterLine(m_idDisplay, bShow, bDash, color);
+            Invalidate();
+        }
+
+        public void InteractiveGraphicsAddRect(QilDll.QIL_RECTF rc, Color color, string strTag, int nReserved)
+        {
+            QilDll.QIL_DisplayAddInteractiveRect(m_idDisplay, strTag, rc, color);
+            Invalidate();
+        }
+
+        public bool InteractiveGraphicsGetRect(string strTag, ref QilDll.QIL_RECTF rc)
+        {
+            return QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, strTag, ref rc);
+        }
+
+        public void ZoomFit()
+        {
+            QilDll.QIL_DisplayZoomToRect(m_idDisplay, new QilDll.QIL_RECTF(), Width, Height);
+            Invalidate();
+        }
+
+        private void fitWindowToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            ZoomFit();
+        }
+
+        private void zoomInToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            QilDll.QIL_DisplayZoomAt(m_idDisplay, Width / 2, Height / 2, 2.0);
+            Invalidate();
+        }
+
+        private void zoomOutToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            QilDll.QIL_DisplayZoomAt(m_idDisplay, Width / 2, Height / 2, 0.5);
+            Invalidate();
+        }
+
+        private void zoomWindowToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            m_nCurMouseState = MOUSE_STATE_WND;
+        }
+
+        private void saveToFileToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            SaveFileDialog dlg = new SaveFileDialog();
+            dlg.Filter = "PNG|*.png";
+            QilDll.QIL_ID idImage = GetImageCopy;
+            if (idImage != QilDll.QIL_ID.Q_INVALID && dlg.ShowDialog() == DialogResult.OK)
+                QilDll.QIL_SaveImageToFile(idImage, dlg.FileName);
+            QilDll.QIL_FreeImage(idImage);
+        }
+
+        private void cameraParamToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (null != m_cameraCur)
+                new CameraControlDialog(m_cameraCur.Camera).Show(this);
+        }
+
+        // The box from where the left button went down to the mouse, in image coordinates.
+        QilDll.QIL_RECTF MouseBox()
+        {
+            QilDll.QIL_POINTF pt1 = QilDll.QIL_DisplayWndToImage(m_idDisplay, m_ptLastMouseLocation.X, m_ptLastMouseLocation.Y);
+            QilDll.QIL_POINTF pt2 = QilDll.QIL_DisplayWndToImage(m_idDisplay, m_ptCurrMouseLocation.X, m_ptCurrMouseLocation.Y);
+            return new QilDll.QIL_RECTF { x = Math.Min(pt1.x, pt2.x), y = Math.Min(pt1.y, pt2.y), w = Math.Abs(pt2.x - pt1.x), h = Math.Abs(pt2.y - pt1.y) };
+        }
+
+        // A left drag moves the interactive rect it starts on, else picks a box (EnableBoxPick) or pans.
+        private void QilDisplay_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+                return;
+            Focus();
+            m_bMouseDragStart = true;
+            m_ptLastMouseLocation = m_ptCurrMouseLocation = e.Location;
+            m_strDragTag = QilDll.QIL_DisplayHitTest(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y));
+            m_ptOldWndImageOrigin = QilDll.QIL_DisplayWndToImage(m_idDisplay, 0, 0);
+            if (m_nCurMouseState == MOUSE_STATE_WND)
+                return;
+            m_nCurMouseState = null != m_strDragTag ? MOUSE_STATE_DRAG : m_bEnableBoxPick ? MOUSE_STATE_PICKBOX : MOUSE_STATE_PAN;
+            if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragStart)
+                m_DelegateDragStart(m_strDragTag);
+        }
+
+        private void QilDisplay_MouseMove(object sender, MouseEventArgs e)
+        {
+            QilDll.QIL_POINTF pt = QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y);
+            QilDll.QIL_POINTF ptPrev = QilDll.QIL_DisplayWndToImage(m_idDisplay, m_ptCurrMouseLocation.X, m_ptCurrMouseLocation.Y);
+            if (null != m_DelegateMouseMove)
+                m_DelegateMouseMove(pt.x, pt.y);
+            if (!m_bMouseDragStart)
+                return;
+            m_ptCurrMouseLocation = e.Location;
+            QilDll.QIL_RECTF rc = MouseBox();
+            if (m_nCurMouseState == MOUSE_STATE_PAN)
+                QilDll.QIL_DisplayPan(m_idDisplay, m_ptOldWndImageOrigin, e.X - m_ptLastMouseLocation.X, e.Y - m_ptLastMouseLocation.Y);
+            else if (m_nCurMouseState == MOUSE_STATE_DRAG)
+            {
+                QilDll.QIL_DisplayMoveInteractiveRect(m_idDisplay, m_strDragTag, pt.x - ptPrev.x, pt.y - ptPrev.y);
+                QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, m_strDragTag, ref rc);
+                if (null != m_DelegateDraging)
+                    m_DelegateDraging(m_strDragTag, rc);
+            }
+            else
+                QilDll.QIL_DisplaySetDragBox(m_idDisplay, rc);
+            Invalidate();
+        }
+
+        private void QilDisplay_MouseUp(object sender, MouseEventArgs e)
+        {
+            if (!m_bMouseDragStart)
+                return;
+            m_bMouseDragStart = false;
+            QilDll.QIL_RECTF rc = MouseBox();
+            QilDll.QIL_DisplaySetDragBox(m_idDisplay, new QilDll.QIL_RECTF());
+            if (m_nCurMouseState == MOUSE_STATE_WND)
+                QilDll.QIL_DisplayZoomToRect(m_idDisplay, rc, Width, Height);
+            if (m_nCurMouseState == MOUSE_STATE_PICKBOX && null != m_DelegatePickBoxChanged)
+                m_DelegatePickBoxChanged(rc);
+            if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragEnd && QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, m_strDragTag, ref rc))
+                m_DelegateDragEnd(m_strDragTag, rc);
+            m_nCurMouseState = MOUSE_STATE_IDLE;
+            Invalidate();
+        }
+
+        private void QilDisplay_MouseWheel(object sender, MouseEventArgs e)
+        {
+            if (!m_bDisableZoom)
+                QilDll.QIL_DisplayZoomAt(m_idDisplay, e.X, e.Y, e.Delta > 0 ? 1.25 : 0.8);
+            Invalidate();
+        }
     };
 }
