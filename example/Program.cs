@@ -12,7 +12,7 @@ static class Program
     static void Main(string[] args)
     {
         QilDll.QIL_ID idImage = QilDll.QIL_ID.Q_INVALID;
-        QilDll.QIL_LoadImageFromFile(ref idImage, args[0]);
+        idImage = QilDll.QIL_AllocImageFromBitmap(new Bitmap(args[0]));
         QilDll.QIL_RECTF rc = new QilDll.QIL_RECTF { x = double.Parse(args[1]), y = double.Parse(args[2]), w = double.Parse(args[3]), h = double.Parse(args[4]) };
         QilSearchPatternTool tool = new QilSearchPatternTool();
         if (File.Exists(args[5]))

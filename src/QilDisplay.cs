@@ -163,9 +163,7 @@ namespace QImageLib
             { }
         }
 
-        /// <summary>
-        /// Shows a camera frame now, then one every FrameUpdateTime ms on this control's thread.
-        /// </summary>
+        // Shows a camera frame now, then one every FrameUpdateTime ms on this control's thread.
         public void StartLive()
         {
             StopLive();
@@ -197,29 +195,25 @@ namespace QImageLib
             Invalidate();
         }
 
-        // The rect turned by dAngle degrees about its centre.
+        // The point dX, dY from ptCentre, turned about it by dAngle degrees.
+        static QilDll.QIL_POINTF Turn(QilDll.QIL_POINTF ptCentre, double dX, double dY, double dAngle)
+        {
+            double dRad = dAngle * Math.PI / 180;
+            return new QilDll.QIL_POINTF { x = ptCentre.x + dX * Math.Cos(dRad) - dY * Math.Sin(dRad), y = ptCentre.y + dX * Math.Sin(dRad) + dY * Math.Cos(dRad) };
+        }
+
         public void StaticGraphicsAddRectAffine(QilDll.QIL_RECTF rc, double dAngle, Color color)
         {
             QilDll.QIL_POINTF[] pts = new QilDll.QIL_POINTF[5];
             for (int i = 0; i < 5; i++)
-            {
-                double dX = (i == 1 || i == 2 ? 0.5 : -0.5) * rc.w;
-                double dY = (i == 2 || i == 3 ? 0.5 : -0.5) * rc.h;
-                pts[i].x = rc.x + rc.w / 2 + dX * Math.Cos(dAngle * Math.PI / 180) - dY * Math.Sin(dAngle * Math.PI / 180);
-                pts[i].y = rc.y + rc.h / 2 + dX * Math.Sin(dAngle * Math.PI / 180) + dY * Math.Cos(dAngle * Math.PI / 180);
-            }
+                pts[i] = Turn(new QilDll.QIL_POINTF { x = rc.x + rc.w / 2, y = rc.y + rc.h / 2 }, (i == 1 || i == 2 ? 0.5 : -0.5) * rc.w, (i == 2 || i == 3 ? 0.5 : -0.5) * rc.h, dAngle);
             QilDll.QIL_DisplayAddPolyline(m_idDisplay, pts, color);
             Invalidate();
         }
 
-        // Two axis lines from the origin, X at dAngle degrees and Y at right angles to it.
         public void StaticGraphicsAddAxisXY(QilDll.QIL_POINTF ptOrigin, double dLenX, double dLenY, double dAngle, Color color)
         {
-            double dCos = Math.Cos(dAngle * Math.PI / 180);
-            double dSin = Math.Sin(dAngle * Math.PI / 180);
-            QilDll.QIL_POINTF ptX = new QilDll.QIL_POINTF { x = ptOrigin.x + dLenX * dCos, y = ptOrigin.y + dLenX * dSin };
-            QilDll.QIL_POINTF ptY = new QilDll.QIL_POINTF { x = ptOrigin.x - dLenY * dSin, y = ptOrigin.y + dLenY * dCos };
-            QilDll.QIL_DisplayAddPolyline(m_idDisplay, new QilDll.QIL_POINTF[] { ptX, ptOrigin, ptY }, color);
+            QilDll.QIL_DisplayAddPolyline(m_idDisplay, new QilDll.QIL_POINTF[] { Turn(ptOrigin, dLenX, 0, dAngle), ptOrigin, Turn(ptOrigin, 0, dLenY, dAngle) }, color);
             Invalidate();
         }
 
@@ -246,32 +240,20 @@ namespace QImageLib
             Invalidate();
         }
 
-        private void fitWindowToolStripMenuItem_Click(object sender, EventArgs e)
+        void ZoomAt(int nX, int nY, double dFactor)
         {
-            ZoomFit();
-        }
-
-        private void zoomInToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            QilDll.QIL_DisplayZoomAt(m_idDisplay, Width / 2, Height / 2, 2.0);
+            QilDll.QIL_DisplayZoomAt(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, nX, nY), nX, nY, dFactor);
             Invalidate();
         }
 
-        private void zoomOutToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            QilDll.QIL_DisplayZoomAt(m_idDisplay, Width / 2, Height / 2, 0.5);
-            Invalidate();
-        }
-
-        private void zoomWindowToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            m_nCurMouseState = MOUSE_STATE_WND;
-        }
+        private void fitWindowToolStripMenuItem_Click(object sender, EventArgs e) { ZoomFit(); }
+        private void zoomInToolStripMenuItem_Click(object sender, EventArgs e) { ZoomAt(Width / 2, Height / 2, 2.0); }
+        private void zoomOutToolStripMenuItem_Click(object sender, EventArgs e) { ZoomAt(Width / 2, Height / 2, 0.5); }
+        private void zoomWindowToolStripMenuItem_Click(object sender, EventArgs e) { m_nCurMouseState = MOUSE_STATE_WND; }
 
         private void saveToFileToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = "PNG|*.png";
+            SaveFileDialog dlg = new SaveFileDialog { Filter = "PNG|*.png" };
             QilDll.QIL_ID idImage = GetImageCopy;
             if (idImage != QilDll.QIL_ID.Q_INVALID && dlg.ShowDialog() == DialogResult.OK)
                 QilDll.QIL_SaveImageToFile(idImage, dlg.FileName);
@@ -300,11 +282,10 @@ namespace QImageLib
             Focus();
             m_bMouseDragStart = true;
             m_ptLastMouseLocation = m_ptCurrMouseLocation = e.Location;
-            m_strDragTag = QilDll.QIL_DisplayHitTest(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y));
             m_ptOldWndImageOrigin = QilDll.QIL_DisplayWndToImage(m_idDisplay, 0, 0);
-            if (m_nCurMouseState == MOUSE_STATE_WND)
-                return;
-            m_nCurMouseState = null != m_strDragTag ? MOUSE_STATE_DRAG : m_bEnableBoxPick ? MOUSE_STATE_PICKBOX : MOUSE_STATE_PAN;
+            m_strDragTag = QilDll.QIL_DisplayHitTest(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y));
+            if (m_nCurMouseState != MOUSE_STATE_WND)
+                m_nCurMouseState = null != m_strDragTag ? MOUSE_STATE_DRAG : m_bEnableBoxPick ? MOUSE_STATE_PICKBOX : MOUSE_STATE_PAN;
             if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragStart)
                 m_DelegateDragStart(m_strDragTag);
         }
@@ -320,16 +301,16 @@ namespace QImageLib
             m_ptCurrMouseLocation = e.Location;
             QilDll.QIL_RECTF rc = MouseBox();
             if (m_nCurMouseState == MOUSE_STATE_PAN)
-                QilDll.QIL_DisplayPan(m_idDisplay, m_ptOldWndImageOrigin, e.X - m_ptLastMouseLocation.X, e.Y - m_ptLastMouseLocation.Y);
-            else if (m_nCurMouseState == MOUSE_STATE_DRAG)
+                QilDll.QIL_DisplayZoomAt(m_idDisplay, m_ptOldWndImageOrigin, e.X - m_ptLastMouseLocation.X, e.Y - m_ptLastMouseLocation.Y, 1.0);
+            else if (m_nCurMouseState != MOUSE_STATE_DRAG)
+                QilDll.QIL_DisplaySetDragBox(m_idDisplay, rc);
+            else
             {
                 QilDll.QIL_DisplayMoveInteractiveRect(m_idDisplay, m_strDragTag, pt.x - ptPrev.x, pt.y - ptPrev.y);
                 QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, m_strDragTag, ref rc);
                 if (null != m_DelegateDraging)
                     m_DelegateDraging(m_strDragTag, rc);
             }
-            else
-                QilDll.QIL_DisplaySetDragBox(m_idDisplay, rc);
             Invalidate();
         }
 
@@ -353,8 +334,7 @@ namespace QImageLib
         private void QilDisplay_MouseWheel(object sender, MouseEventArgs e)
         {
             if (!m_bDisableZoom)
-                QilDll.QIL_DisplayZoomAt(m_idDisplay, e.X, e.Y, e.Delta > 0 ? 1.25 : 0.8);
-            Invalidate();
+                ZoomAt(e.X, e.Y, e.Delta > 0 ? 1.25 : 0.8);
         }
     };
 }

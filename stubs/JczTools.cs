@@ -1,5 +1,5 @@
-// Stand-in for the JczTools library, which can't be had here: the language file lookup, the
-// struct/byte copy and the label-textbox control, with only the members that QImageLib calls.
+// Stand-in for the JczTools library, which can't be had here: the language file, the struct to
+// bytes copy and the label-textbox control, with only the members that QImageLib calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,27 +12,18 @@ namespace JczTools
     {
         static Dictionary<string, string> m_dictText;
 
-        /// <summary>
-        /// The text for the key from Language.txt (lines of KEY=text) beside the program, else the default.
-        /// </summary>
+        // The text for the key in Language.txt (lines of KEY=text) beside the program, else the default.
         public static string Str(string strKey, string strDefault)
         {
+            string strFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.txt");
             if (null == m_dictText)
             {
                 m_dictText = new Dictionary<string, string>();
-                string strFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.txt");
-                if (File.Exists(strFile))
-                {
-                    foreach (string strLine in File.ReadAllLines(strFile))
-                    {
-                        int nPos = strLine.IndexOf('=');
-                        if (nPos > 0)
-                            m_dictText[strLine.Substring(0, nPos).Trim()] = strLine.Substring(nPos + 1);
-                    }
-                }
+                foreach (string strLine in File.Exists(strFile) ? File.ReadAllLines(strFile) : new string[0])
+                    if (strLine.Contains("="))
+                        m_dictText[strLine.Substring(0, strLine.IndexOf('='))] = strLine.Substring(strLine.IndexOf('=') + 1);
             }
-            string strText;
-            return m_dictText.TryGetValue(strKey, out strText) ? strText : strDefault;
+            return m_dictText.ContainsKey(strKey) ? m_dictText[strKey] : strDefault;
         }
     }
 
@@ -41,19 +32,17 @@ namespace JczTools
         public static byte[] StructToBytes(object obj)
         {
             byte[] bytes = new byte[Marshal.SizeOf(obj)];
-            IntPtr pBuf = Marshal.AllocHGlobal(bytes.Length);
-            Marshal.StructureToPtr(obj, pBuf, false);
-            Marshal.Copy(pBuf, bytes, 0, bytes.Length);
-            Marshal.FreeHGlobal(pBuf);
+            GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            Marshal.StructureToPtr(obj, handle.AddrOfPinnedObject(), false);
+            handle.Free();
             return bytes;
         }
 
         public static object BytesToStruct(byte[] bytes, Type type)
         {
-            IntPtr pBuf = Marshal.AllocHGlobal(bytes.Length);
-            Marshal.Copy(bytes, 0, pBuf, bytes.Length);
-            object obj = Marshal.PtrToStructure(pBuf, type);
-            Marshal.FreeHGlobal(pBuf);
+            GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            object obj = Marshal.PtrToStructure(handle.AddrOfPinnedObject(), type);
+            handle.Free();
             return obj;
         }
     }
@@ -63,38 +52,22 @@ namespace JczTools.QControl
 {
     public class CQLabelTextBox : UserControl
     {
-        Label m_labelTitle = new Label();
-        TextBox m_textBox = new TextBox();
-        Label m_labelUnit = new Label();
+        Label m_labelTitle = new Label { Dock = DockStyle.Left, Width = 80 };
+        TextBox m_textBox = new TextBox { Dock = DockStyle.Fill };
+        Label m_labelUnit = new Label { Dock = DockStyle.Right, Width = 40 };
 
         public CQLabelTextBox()
         {
-            m_labelTitle.Dock = DockStyle.Left;
-            m_labelTitle.Width = 80;
-            m_labelUnit.Dock = DockStyle.Right;
-            m_labelUnit.Width = 40;
-            m_textBox.Dock = DockStyle.Fill;
-            Controls.Add(m_textBox);
-            Controls.Add(m_labelTitle);
-            Controls.Add(m_labelUnit);
+            Controls.AddRange(new Control[] { m_textBox, m_labelTitle, m_labelUnit });
             Height = m_textBox.Height;
         }
 
         public string TitleText { get { return m_labelTitle.Text; } set { m_labelTitle.Text = value; } }
         public string UnitText { get { return m_labelUnit.Text; } set { m_labelUnit.Text = value; } }
         public event EventHandler ValueChanged { add { m_textBox.TextChanged += value; } remove { m_textBox.TextChanged -= value; } }
+        public void SetValue(double dValue) { m_textBox.Text = dValue.ToString(); }
 
-        public void SetValue(double dValue)
-        {
-            m_textBox.Text = dValue.ToString();
-        }
-
-        /// <summary>
-        /// The typed number; throws a FormatException when the text is not one.
-        /// </summary>
-        public double GetValue()
-        {
-            return double.Parse(m_textBox.Text);
-        }
+        // The typed number; a FormatException when the text is none.
+        public double GetValue() { return double.Parse(m_textBox.Text); }
     }
 }
