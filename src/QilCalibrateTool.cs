@@ -19,25 +19,25 @@ namespace QImageLib
             m_toolId = QilDll.QIL_ID.Q_INVALID;
         }
 
-        double[] GetParam()
+        // Origin X, Y and scale X, Y.
+        internal double[] GetParam()
         {
             double[] dParam = new double[4];
             QilDll.QIL_CalibrateToolGetParam(m_toolId, ref dParam[0], ref dParam[1], ref dParam[2], ref dParam[3]);
             return dParam;
         }
 
-        void SetParam(int nIndex, double dValue)
+        internal void SetParam(int nIndex, double dValue)
         {
             double[] dParam = GetParam();
             dParam[nIndex] = dValue;
             QilDll.QIL_CalibrateToolSetParam(m_toolId, dParam[0], dParam[1], dParam[2], dParam[3]);
         }
 
-        // Copies the other tool's parameters into this one.
         public void CopyFrom(QilCalibrateTool tool)
         {
-            double[] dParam = tool.GetParam();
-            QilDll.QIL_CalibrateToolSetParam(m_toolId, dParam[0], dParam[1], dParam[2], dParam[3]);
+            for (int i = 0; i < 4; i++)
+                SetParam(i, tool.GetParam()[i]);
         }
     }
 }

@@ -1,28 +1,24 @@
+using System.Windows.Forms;
+using JczTools;
 using JczTools.QControl;
 
 namespace QImageLib
 {
     partial class QilCalibrateToolEdit
     {
-        private CQLabelTextBox cqLabelTextBoxOriginX;
-        private CQLabelTextBox cqLabelTextBoxOriginY;
-        private CQLabelTextBox cqLabelTextBoxScaleX;
-        private CQLabelTextBox cqLabelTextBoxScaleY;
+        private CQLabelTextBox[] cqLabelTextBoxes = new CQLabelTextBox[4];
 
         private void InitializeComponent()
         {
-            this.cqLabelTextBoxOriginX = new CQLabelTextBox();
-            this.cqLabelTextBoxOriginY = new CQLabelTextBox();
-            this.cqLabelTextBoxScaleX = new CQLabelTextBox();
-            this.cqLabelTextBoxScaleY = new CQLabelTextBox();
-            // Docked to the top last first, so they stand as origin X, Y, scale X, Y.
-            foreach (CQLabelTextBox box in new CQLabelTextBox[] { this.cqLabelTextBoxScaleY, this.cqLabelTextBoxScaleX, this.cqLabelTextBoxOriginY, this.cqLabelTextBoxOriginX })
+            string[] strTitles = { QLangFile.Str("ORIGINX", "Origin X"), QLangFile.Str("ORIGINY", "Origin Y"), QLangFile.Str("SCALEX", "Scale X"), QLangFile.Str("SCALEY", "Scale Y") };
+            // Docked to the top last first, so they stand in order.
+            for (int i = 3; i >= 0; i--)
             {
-                box.Dock = System.Windows.Forms.DockStyle.Top;
-                box.ValueChanged += new System.EventHandler(this.cqLabelTextBox_ValueChanged);
-                this.Controls.Add(box);
+                this.cqLabelTextBoxes[i] = new CQLabelTextBox { Dock = DockStyle.Top, TitleText = strTitles[i] };
+                this.cqLabelTextBoxes[i].ValueChanged += new System.EventHandler(this.cqLabelTextBox_ValueChanged);
+                this.Controls.Add(this.cqLabelTextBoxes[i]);
             }
-            this.Padding = new System.Windows.Forms.Padding(8);
+            this.Padding = new Padding(8);
         }
     }
 }

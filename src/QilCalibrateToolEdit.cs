@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using JczTools;
 
 namespace QImageLib
 {
@@ -12,25 +11,17 @@ namespace QImageLib
         public QilCalibrateToolEdit()
         {
             InitializeComponent();
-            cqLabelTextBoxOriginX.TitleText = QLangFile.Str("ORIGINX", "Origin X");
-            cqLabelTextBoxOriginY.TitleText = QLangFile.Str("ORIGINY", "Origin Y");
-            cqLabelTextBoxScaleX.TitleText = QLangFile.Str("SCALEX", "Scale X");
-            cqLabelTextBoxScaleY.TitleText = QLangFile.Str("SCALEY", "Scale Y");
         }
 
-        /// <summary>
-        /// Setting it shows the tool's values; each edit is then written into the tool.
-        /// </summary>
+        // Setting it shows the tool's values; each edit is then written into the tool.
         public QilCalibrateTool CalibrateTool
         {
             get { return m_toolCalibrate; }
             set
             {
                 m_toolCalibrate = null;
-                cqLabelTextBoxOriginX.SetValue(value.OriginX);
-                cqLabelTextBoxOriginY.SetValue(value.OriginY);
-                cqLabelTextBoxScaleX.SetValue(value.ScaleX);
-                cqLabelTextBoxScaleY.SetValue(value.ScaleY);
+                for (int i = 0; i < 4; i++)
+                    cqLabelTextBoxes[i].SetValue(value.GetParam()[i]);
                 m_toolCalibrate = value;
             }
         }
@@ -39,20 +30,15 @@ namespace QImageLib
         public bool ShowRealParam
         {
             get { return m_bShowRealParam; }
-            set { m_bShowRealParam = cqLabelTextBoxScaleX.Visible = cqLabelTextBoxScaleY.Visible = value; }
+            set { m_bShowRealParam = cqLabelTextBoxes[2].Visible = cqLabelTextBoxes[3].Visible = value; }
         }
 
         private void cqLabelTextBox_ValueChanged(object sender, EventArgs e)
         {
             try
             {
-                if (null != m_toolCalibrate)
-                {
-                    m_toolCalibrate.OriginX = cqLabelTextBoxOriginX.GetValue();
-                    m_toolCalibrate.OriginY = cqLabelTextBoxOriginY.GetValue();
-                    m_toolCalibrate.ScaleX = cqLabelTextBoxScaleX.GetValue();
-                    m_toolCalibrate.ScaleY = cqLabelTextBoxScaleY.GetValue();
-                }
+                for (int i = 0; i < 4 && null != m_toolCalibrate; i++)
+                    m_toolCalibrate.SetParam(i, cqLabelTextBoxes[i].GetValue());
             }
             catch { }
         }
