@@ -11,8 +11,7 @@ static class Program
     static void Main(string[] args)
     {
         QilDll.QIL_ID idImage = QilDll.QIL_AllocImageFromBitmap(new Bitmap(args[0]));
-        double[] d = Array.ConvertAll(args, s => { double dValue; double.TryParse(s, out dValue); return dValue; });
-        QilDll.QIL_RECTF rc = new QilDll.QIL_RECTF { x = d[1], y = d[2], w = d[3], h = d[4] };
+        QilDll.QIL_RECTF rc = new QilDll.QIL_RECTF { x = double.Parse(args[1]), y = double.Parse(args[2]), w = double.Parse(args[3]), h = double.Parse(args[4]) };
         QilSearchPatternTool tool = new QilSearchPatternTool();
         if (File.Exists(args[5]))
             Console.WriteLine("Loaded: " + tool.LoadParamFromFile(args[5]));
@@ -36,8 +35,7 @@ static class Program
         form.Shown += (s, e) =>
         {
             display.ZoomFit();
-            int nCount = tool.Search(idImage);
-            for (int i = 0; i < nCount; i++)
+            for (int i = 0, nCount = tool.Search(idImage); i < nCount; i++)
             {
                 display.StaticGraphicsSearchResult(tool, i);
                 Console.WriteLine("Hit " + i + ": origin " + tool.GetResult(i).fOriginX + ", " + tool.GetResult(i).fOriginY + ", angle " + tool.GetResult(i).fAngle);
