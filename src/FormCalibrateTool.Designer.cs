@@ -14,18 +14,10 @@ namespace QImageLib
 
         private void InitializeComponent()
         {
-            this.qilCalibrateToolEdit1 = new QilCalibrateToolEdit();
-            this.panel1 = new Panel();
-            this.buttonOK = new Button();
-            this.buttonCancel = new Button();
-            this.qilCalibrateToolEdit1.Dock = DockStyle.Fill;
-            this.panel1.Controls.AddRange(new Control[] { this.buttonOK, this.buttonCancel });
-            this.panel1.Dock = DockStyle.Bottom;
-            this.panel1.Height = 40;
-            this.buttonOK.DialogResult = DialogResult.OK;
-            this.buttonOK.Location = new Point(60, 8);
-            this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.buttonCancel.Location = new Point(180, 8);
+            this.qilCalibrateToolEdit1 = new QilCalibrateToolEdit { Dock = DockStyle.Fill };
+            this.buttonOK = new Button { Location = new Point(60, 8), DialogResult = DialogResult.OK };
+            this.buttonCancel = new Button { Location = new Point(180, 8), DialogResult = DialogResult.Cancel };
+            this.panel1 = new Panel { Dock = DockStyle.Bottom, Height = 40, Controls = { this.buttonOK, this.buttonCancel } };
             this.AcceptButton = this.buttonOK;
             this.CancelButton = this.buttonCancel;
             this.ClientSize = new Size(320, 170);

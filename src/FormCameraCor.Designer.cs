@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using JczTools.QControl;
 
 namespace QImageLib
 {
@@ -14,31 +15,16 @@ namespace QImageLib
 
         private void InitializeComponent()
         {
-            this.panel1 = new Panel();
-            this.buttonOK = new Button();
-            this.buttonCancel = new Button();
-            this.qilDisplay1 = new QilDisplay();
-            this.panel2 = new Panel();
-            this.groupBox1 = new GroupBox();
-            this.cqLabelTextBox1 = new JczTools.QControl.CQLabelTextBox();
-            this.cqLabelTextBox2 = new JczTools.QControl.CQLabelTextBox();
-            this.buttonCali = new Button();
-            this.panel1.Controls.AddRange(new Control[] { this.buttonOK, this.buttonCancel });
-            this.panel1.Dock = DockStyle.Bottom;
-            this.panel1.Height = 44;
-            this.buttonOK.Top = 10;
+            this.buttonOK = new Button { Top = 10 };
+            this.buttonCancel = new Button { Top = 10, DialogResult = DialogResult.Cancel };
+            this.panel1 = new Panel { Dock = DockStyle.Bottom, Height = 44, Controls = { this.buttonOK, this.buttonCancel } };
+            this.qilDisplay1 = new QilDisplay { Dock = DockStyle.Fill };
+            this.cqLabelTextBox1 = new CQLabelTextBox { Bounds = new Rectangle(8, 20, 192, 24) };
+            this.cqLabelTextBox2 = new CQLabelTextBox { Bounds = new Rectangle(8, 50, 192, 24) };
+            this.groupBox1 = new GroupBox { Bounds = new Rectangle(6, 6, 208, 84), Controls = { this.cqLabelTextBox1, this.cqLabelTextBox2 } };
+            this.buttonCali = new Button { Bounds = new Rectangle(6, 100, 208, 28) };
+            this.panel2 = new Panel { Dock = DockStyle.Right, Width = 220, Controls = { this.groupBox1, this.buttonCali } };
             this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
-            this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.buttonCancel.Top = 10;
-            this.qilDisplay1.Dock = DockStyle.Fill;
-            this.panel2.Controls.AddRange(new Control[] { this.groupBox1, this.buttonCali });
-            this.panel2.Dock = DockStyle.Right;
-            this.panel2.Width = 220;
-            this.groupBox1.Controls.AddRange(new Control[] { this.cqLabelTextBox1, this.cqLabelTextBox2 });
-            this.groupBox1.Bounds = new Rectangle(6, 6, 208, 84);
-            this.cqLabelTextBox1.Bounds = new Rectangle(8, 20, 192, 24);
-            this.cqLabelTextBox2.Bounds = new Rectangle(8, 50, 192, 24);
-            this.buttonCali.Bounds = new Rectangle(6, 100, 208, 28);
             this.buttonCali.Click += new System.EventHandler(this.buttonCali_Click);
             this.AcceptButton = this.buttonOK;
             this.CancelButton = this.buttonCancel;
