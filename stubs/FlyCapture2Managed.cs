@@ -7,23 +7,19 @@ namespace FlyCapture2Managed
 {
     public class ManagedCamera
     {
-        public uint Index { get; private set; }
         public int FrameCount { get; private set; }
-
-        public void Connect(uint nIndex) { Index = nIndex; }
+        public void Connect(uint nIndex) { }
         public void StartCapture() { }
         public void StopCapture() { }
         public void Disconnect() { }
 
-        // The next 640 x 480 frame: a gray gradient and a white disc that moves a little each frame.
+        // The next 640 x 480 frame: a white disc that moves a little each frame, on gray.
         public Bitmap RetrieveBuffer()
         {
             Bitmap bmp = new Bitmap(640, 480);
-            using (Graphics g = Graphics.FromImage(bmp))
-            {
-                g.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(640, 0), Color.DimGray, Color.Silver), 0, 0, 640, 480);
-                g.FillEllipse(Brushes.White, 40 + FrameCount++ * 8 % 520, 200, 80, 80);
-            }
+            Graphics g = Graphics.FromImage(bmp);
+            g.Clear(Color.DimGray);
+            g.FillEllipse(Brushes.White, 40 + FrameCount++ * 8 % 520, 200, 80, 80);
             return bmp;
         }
     }
@@ -32,8 +28,7 @@ namespace FlyCapture2Managed
     {
         public CameraControlDialog(ManagedCamera camera)
         {
-            Text = "Camera control";
-            Controls.Add(new Label { Dock = DockStyle.Fill, Text = "Camera " + camera.Index + ": 640 x 480, frame " + camera.FrameCount });
+            Text = "Camera control: frame " + camera.FrameCount;
         }
     }
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -17,12 +18,7 @@ namespace JczTools
         {
             string strFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.txt");
             if (null == m_dictText)
-            {
-                m_dictText = new Dictionary<string, string>();
-                foreach (string strLine in File.Exists(strFile) ? File.ReadAllLines(strFile) : new string[0])
-                    if (strLine.Contains("="))
-                        m_dictText[strLine.Substring(0, strLine.IndexOf('='))] = strLine.Substring(strLine.IndexOf('=') + 1);
-            }
+                m_dictText = (File.Exists(strFile) ? File.ReadAllLines(strFile) : new string[0]).Where(l => l.Contains("=")).ToDictionary(l => l.Substring(0, l.IndexOf('=')), l => l.Substring(l.IndexOf('=') + 1));
             return m_dictText.ContainsKey(strKey) ? m_dictText[strKey] : strDefault;
         }
     }
