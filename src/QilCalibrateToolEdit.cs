@@ -21,7 +21,7 @@ namespace QImageLib
             {
                 m_toolCalibrate = null;
                 for (int i = 0; i < 4; i++)
-                    cqLabelTextBoxes[i].SetValue(value.GetParam()[i]);
+                    cqLabelTextBoxes[i].SetValue(value.Param[i]);
                 m_toolCalibrate = value;
             }
         }
@@ -38,7 +38,7 @@ namespace QImageLib
             try
             {
                 for (int i = 0; i < 4 && null != m_toolCalibrate; i++)
-                    m_toolCalibrate.SetParam(i, cqLabelTextBoxes[i].GetValue());
+                    m_toolCalibrate.Param[i] = cqLabelTextBoxes[i].GetValue();
             }
             catch { }
         }

@@ -172,21 +172,21 @@ namespace QImageLib
             set { m_bEnabelAffineRect = value; }
         }
 
-        public double MinSearchAngle { get { return GetParam().fMinAng; } set { SearchToolParamFileHead head = GetParam(); head.fMinAng = value; SetParam(head); } }
+        public double MinSearchAngle { get { return QilDll.QIL_SearchToolParam(m_toolId).dMinAng; } set { QilDll.QIL_SearchToolParam(m_toolId).dMinAng = value; } }
 
-        public double MaxSearchAngle { get { return GetParam().fMaxAng; } set { SearchToolParamFileHead head = GetParam(); head.fMaxAng = value; SetParam(head); } }
+        public double MaxSearchAngle { get { return QilDll.QIL_SearchToolParam(m_toolId).dMaxAng; } set { QilDll.QIL_SearchToolParam(m_toolId).dMaxAng = value; } }
 
-        public double MaxSearchScale { get { return GetParam().fMaxScale; } set { SearchToolParamFileHead head = GetParam(); head.fMaxScale = value; SetParam(head); } }
+        public double MaxSearchScale { get { return QilDll.QIL_SearchToolParam(m_toolId).dMaxScale; } set { QilDll.QIL_SearchToolParam(m_toolId).dMaxScale = value; } }
 
-        public double MinSearchScale { get { return GetParam().fMinScale; } set { SearchToolParamFileHead head = GetParam(); head.fMinScale = value; SetParam(head); } }
+        public double MinSearchScale { get { return QilDll.QIL_SearchToolParam(m_toolId).dMinScale; } set { QilDll.QIL_SearchToolParam(m_toolId).dMinScale = value; } }
 
-        public int MaxSearchCount { get { return GetParam().nMaxSearchCount; } set { SearchToolParamFileHead head = GetParam(); head.nMaxSearchCount = value; SetParam(head); } }
+        public int MaxSearchCount { get { return QilDll.QIL_SearchToolParam(m_toolId).nMaxSearchCount; } set { QilDll.QIL_SearchToolParam(m_toolId).nMaxSearchCount = value; } }
 
-        public double MinSearchScore { get { return GetParam().fMinScore; } set { SearchToolParamFileHead head = GetParam(); head.fMinScore = value; SetParam(head); } }
+        public double MinSearchScore { get { return QilDll.QIL_SearchToolParam(m_toolId).dMinScore; } set { QilDll.QIL_SearchToolParam(m_toolId).dMinScore = value; } }
 
-        public int SearchSpeed { get { return GetParam().nSearchSpeed; } set { SearchToolParamFileHead head = GetParam(); head.nSearchSpeed = value; SetParam(head); } }
+        public int SearchSpeed { get { return QilDll.QIL_SearchToolParam(m_toolId).nSearchSpeed; } set { QilDll.QIL_SearchToolParam(m_toolId).nSearchSpeed = value; } }
 
-        public int SearchAcuracy { get { return GetParam().nSearchAcuracy; } set { SearchToolParamFileHead head = GetParam(); head.nSearchAcuracy = value; SetParam(head); } }
+        public int SearchAcuracy { get { return QilDll.QIL_SearchToolParam(m_toolId).nSearchAcuracy; } set { QilDll.QIL_SearchToolParam(m_toolId).nSearchAcuracy = value; } }
 
         /// <summary>
         /// Asks the native tool each time; only the type is returned and the other values are
@@ -397,75 +397,41 @@ namespace QImageLib
             }
         }
 
-        // The engine's search settings, carried in a file head.
-        SearchToolParamFileHead GetParam()
-        {
-            SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
-            QilDll.QIL_SearchToolGetParam(m_toolId, ref head.nMaxSearchCount, ref head.fMinAng, ref head.fMaxAng, ref head.fMinScale,
-                                          ref head.fMaxScale, ref head.fMinScore, ref head.nSearchSpeed, ref head.nSearchAcuracy);
-            return head;
-        }
-
-        void SetParam(SearchToolParamFileHead head)
-        {
-            QilDll.QIL_SearchToolSetParam(m_toolId, head.nMaxSearchCount, head.fMinAng, head.fMaxAng, head.fMinScale,
-                                          head.fMaxScale, head.fMinScore, head.nSearchSpeed, head.nSearchAcuracy);
-        }
-
-        public void GetTrainOrigin(ref QilDll.QIL_POINTF pt, ref double dLenX, ref double dLenY, ref double dAngle) { QilDll.QIL_SearchToolGetTrainOrigin(m_toolId, ref pt, ref dLenX, ref dLenY, ref dAngle); }
-        public void SetTrainOrigin(QilDll.QIL_POINTF pt, double dLenX, double dLenY, double dAngle) { QilDll.QIL_SearchToolSetTrainOrigin(m_toolId, pt, dLenX, dLenY, dAngle); }
-        public QilDll.QIL_RECTF GetTrainRectAffine(ref double dAngle) { return QilDll.QIL_SearchToolGetTrainRect(m_toolId, ref dAngle); }
-        public void SetTrainRectAffine(QilDll.QIL_RECTF rc, double dAngle) { QilDll.QIL_SearchToolSetTrainRect(m_toolId, rc, dAngle); }
-        public QilDll.QIL_RECTF GetSearchRect() { return QilDll.QIL_SearchToolGetSearchRect(m_toolId); }
-        public void SetSearchRect(QilDll.QIL_RECTF rc) { QilDll.QIL_SearchToolSetSearchRect(m_toolId, rc); }
-        public QilDll.QIL_ID GetTrainImage() { return QilDll.QIL_SearchToolGetTrainImage(m_toolId); }
-        public void SetTrainImage(QilDll.QIL_ID idImage) { QilDll.QIL_SearchToolSetTrainImage(m_toolId, idImage); }
-        public QilDll.QIL_ID GetTrainEdgeContour() { return QilDll.QIL_SearchToolGetTrainEdgeContour(m_toolId); }
-        public void SetTrainEdgeContour(QilDll.QIL_ID idContour) { QilDll.QIL_SearchToolSetTrainEdgeContour(m_toolId, idContour); }
+        public void GetTrainOrigin(ref QilDll.QIL_POINTF pt, ref double dLenX, ref double dLenY, ref double dAngle) { (pt, dLenX, dLenY, dAngle) = QilDll.QIL_SearchToolTrainOrigin(m_toolId); }
+        public void SetTrainOrigin(QilDll.QIL_POINTF pt, double dLenX, double dLenY, double dAngle) { QilDll.QIL_SearchToolTrainOrigin(m_toolId) = (pt, dLenX, dLenY, dAngle); }
+        public QilDll.QIL_RECTF GetTrainRect() { return QilDll.QIL_SearchToolTrainRect(m_toolId).rc; }
+        public void SetTrainRect(QilDll.QIL_RECTF rc) { QilDll.QIL_SearchToolTrainRect(m_toolId).rc = rc; }
+        public void SetTrainRectAffine(QilDll.QIL_RECTF rc, double dAngle) { QilDll.QIL_SearchToolTrainRect(m_toolId) = (rc, dAngle); }
+        public QilDll.QIL_RECTF GetSearchRect() { return QilDll.QIL_SearchToolSearchRect(m_toolId); }
+        public void SetSearchRect(QilDll.QIL_RECTF rc) { QilDll.QIL_SearchToolSearchRect(m_toolId) = rc; }
+        public QilDll.QIL_ID GetTrainImage() { return QilDll.QIL_SearchToolTrainImage(m_toolId); }
+        public void SetTrainImage(QilDll.QIL_ID idImage) { QilDll.QIL_SearchToolTrainImage(m_toolId) = idImage; }
+        public QilDll.QIL_ID GetTrainEdgeContour() { return QilDll.QIL_SearchToolTrainEdgeContour(m_toolId); }
+        public void SetTrainEdgeContour(QilDll.QIL_ID idContour) { QilDll.QIL_SearchToolTrainEdgeContour(m_toolId) = idContour; }
+        public void SetPatternParam(QilPatternType pt, QilDll.QIL_POINTF ptBase, double d1, double d2, double d3, double d4) { QilDll.QIL_SearchToolPatternParam(m_toolId) = ((int)pt, ptBase, d1, d2, d3, d4); }
         public bool Train() { return QilDll.QIL_SearchToolTrain(m_toolId); }
         public int Search(QilDll.QIL_ID idImage) { return QilDll.QIL_SearchToolSearch(m_toolId, idImage); }
         public QilDll.CQilSearchResult GetResult(int nIndex) { return QilDll.QIL_SearchToolGetResult(m_toolId, nIndex); }
 
-        public QilDll.QIL_RECTF GetTrainRect()
+        public QilDll.QIL_RECTF GetTrainRectAffine(ref double dAngle)
         {
-            double dAngle = 0.0;
-            return GetTrainRectAffine(ref dAngle);
-        }
-
-        // Keeps the train rect's angle.
-        public void SetTrainRect(QilDll.QIL_RECTF rc)
-        {
-            double dAngle = 0.0;
-            GetTrainRectAffine(ref dAngle);
-            SetTrainRectAffine(rc, dAngle);
+            dAngle = QilDll.QIL_SearchToolTrainRect(m_toolId).dAngle;
+            return GetTrainRect();
         }
 
         public void GetPatternParam(ref QilPatternType pt, ref QilDll.QIL_POINTF ptBase, ref double d1, ref double d2, ref double d3, ref double d4)
         {
-            int nType = 0;
-            QilDll.QIL_SearchToolGetPatternParam(m_toolId, ref nType, ref ptBase, ref d1, ref d2, ref d3, ref d4);
+            int nType;
+            (nType, ptBase, d1, d2, d3, d4) = QilDll.QIL_SearchToolPatternParam(m_toolId);
             pt = (QilPatternType)nType;
         }
 
-        public void SetPatternParam(QilPatternType pt, QilDll.QIL_POINTF ptBase, double d1, double d2, double d3, double d4)
-        {
-            QilDll.QIL_SearchToolSetPatternParam(m_toolId, (int)pt, ptBase, d1, d2, d3, d4);
-        }
-
-        /// <summary>
-        /// The rect moved as the hit moved the train origin; the hit's angle is added to dAngle.
-        /// </summary>
+        // The rect moved as the hit moved the train origin; the hit's angle is added to dAngle.
         public QilDll.QIL_RECTF GetResultMapRect(int nIndex, QilDll.QIL_RECTF rc, ref double dAngle)
         {
-            QilDll.QIL_POINTF pt = new QilDll.QIL_POINTF();
-            double dx = 0.0;
-            double dy = 0.0;
-            double da = 0.0;
-            GetTrainOrigin(ref pt, ref dx, ref dy, ref da);
-            rc.x += GetResult(nIndex).fOriginX - pt.x;
-            rc.y += GetResult(nIndex).fOriginY - pt.y;
-            dAngle += GetResult(nIndex).fAngle;
-            return rc;
+            QilDll.CQilSearchResult rlt = GetResult(nIndex);
+            dAngle += rlt.fAngle;
+            return new QilDll.QIL_RECTF { x = rc.x + rlt.fOriginX - QilDll.QIL_SearchToolTrainOrigin(m_toolId).pt.x, y = rc.y + rlt.fOriginY - QilDll.QIL_SearchToolTrainOrigin(m_toolId).pt.y, w = rc.w, h = rc.h };
         }
     };
 }
