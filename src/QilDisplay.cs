@@ -60,7 +60,7 @@ namespace QImageLib
         public OnDelegateDraging m_DelegateDraging = null;
         public OnDelegateDragEnd m_DelegateDragEnd = null;
         QilDll.QIL_ID m_idImage;
-        string m_strDragTag;
+        QilDll.QIL_GRAPHIC m_graphicDrag;
         #endregion
 
         public QilDisplay()
@@ -191,7 +191,7 @@ namespace QImageLib
 
         public void StaticGraphicsClear()
         {
-            QilDll.QIL_DisplayClearGraphics(m_idDisplay);
+            QilDll.QIL_DisplayGraphics(m_idDisplay).RemoveAll(g => null == g.strTag);
             Invalidate();
         }
 
@@ -207,13 +207,13 @@ namespace QImageLib
             QilDll.QIL_POINTF[] pts = new QilDll.QIL_POINTF[5];
             for (int i = 0; i < 5; i++)
                 pts[i] = Turn(new QilDll.QIL_POINTF { x = rc.x + rc.w / 2, y = rc.y + rc.h / 2 }, (i == 1 || i == 2 ? 0.5 : -0.5) * rc.w, (i == 2 || i == 3 ? 0.5 : -0.5) * rc.h, dAngle);
-            QilDll.QIL_DisplayAddPolyline(m_idDisplay, pts, color);
+            QilDll.QIL_DisplayGraphics(m_idDisplay).Add(new QilDll.QIL_GRAPHIC { points = pts, color = color });
             Invalidate();
         }
 
         public void StaticGraphicsAddAxisXY(QilDll.QIL_POINTF ptOrigin, double dLenX, double dLenY, double dAngle, Color color)
         {
-            QilDll.QIL_DisplayAddPolyline(m_idDisplay, new QilDll.QIL_POINTF[] { Turn(ptOrigin, dLenX, 0, dAngle), ptOrigin, Turn(ptOrigin, 0, dLenY, dAngle) }, color);
+            QilDll.QIL_DisplayGraphics(m_idDisplay).Add(new QilDll.QIL_GRAPHIC { points = new QilDll.QIL_POINTF[] { Turn(ptOrigin, dLenX, 0, dAngle), ptOrigin, Turn(ptOrigin, 0, dLenY, dAngle) }, color = color });
             Invalidate();
         }
 
@@ -225,13 +225,15 @@ namespace QImageLib
 
         public void InteractiveGraphicsAddRect(QilDll.QIL_RECTF rc, Color color, string strTag, int nReserved)
         {
-            QilDll.QIL_DisplayAddInteractiveRect(m_idDisplay, strTag, rc, color);
+            QilDll.QIL_DisplayGraphics(m_idDisplay).Add(new QilDll.QIL_GRAPHIC { strTag = strTag, rc = rc, color = color });
             Invalidate();
         }
 
         public bool InteractiveGraphicsGetRect(string strTag, ref QilDll.QIL_RECTF rc)
         {
-            return QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, strTag, ref rc);
+            QilDll.QIL_GRAPHIC graphic = QilDll.QIL_DisplayGraphics(m_idDisplay).FindLast(g => g.strTag == strTag);
+            rc = null == graphic ? rc : graphic.rc;
+            return null != graphic;
         }
 
         public void ZoomFit()
@@ -283,11 +285,11 @@ namespace QImageLib
             m_bMouseDragStart = true;
             m_ptLastMouseLocation = m_ptCurrMouseLocation = e.Location;
             m_ptOldWndImageOrigin = QilDll.QIL_DisplayWndToImage(m_idDisplay, 0, 0);
-            m_strDragTag = QilDll.QIL_DisplayHitTest(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y));
+            m_graphicDrag = QilDll.QIL_DisplayHitTest(m_idDisplay, QilDll.QIL_DisplayWndToImage(m_idDisplay, e.X, e.Y));
             if (m_nCurMouseState != MOUSE_STATE_WND)
-                m_nCurMouseState = null != m_strDragTag ? MOUSE_STATE_DRAG : m_bEnableBoxPick ? MOUSE_STATE_PICKBOX : MOUSE_STATE_PAN;
+                m_nCurMouseState = null != m_graphicDrag ? MOUSE_STATE_DRAG : m_bEnableBoxPick ? MOUSE_STATE_PICKBOX : MOUSE_STATE_PAN;
             if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragStart)
-                m_DelegateDragStart(m_strDragTag);
+                m_DelegateDragStart(m_graphicDrag.strTag);
         }
 
         private void QilDisplay_MouseMove(object sender, MouseEventArgs e)
@@ -306,10 +308,10 @@ namespace QImageLib
                 QilDll.QIL_DisplaySetDragBox(m_idDisplay, rc);
             else
             {
-                QilDll.QIL_DisplayMoveInteractiveRect(m_idDisplay, m_strDragTag, pt.x - ptPrev.x, pt.y - ptPrev.y);
-                QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, m_strDragTag, ref rc);
+                m_graphicDrag.rc.x += pt.x - ptPrev.x;
+                m_graphicDrag.rc.y += pt.y - ptPrev.y;
                 if (null != m_DelegateDraging)
-                    m_DelegateDraging(m_strDragTag, rc);
+                    m_DelegateDraging(m_graphicDrag.strTag, m_graphicDrag.rc);
             }
             Invalidate();
         }
@@ -325,8 +327,8 @@ namespace QImageLib
                 QilDll.QIL_DisplayZoomToRect(m_idDisplay, rc, Width, Height);
             if (m_nCurMouseState == MOUSE_STATE_PICKBOX && null != m_DelegatePickBoxChanged)
                 m_DelegatePickBoxChanged(rc);
-            if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragEnd && QilDll.QIL_DisplayGetInteractiveRect(m_idDisplay, m_strDragTag, ref rc))
-                m_DelegateDragEnd(m_strDragTag, rc);
+            if (m_nCurMouseState == MOUSE_STATE_DRAG && null != m_DelegateDragEnd)
+                m_DelegateDragEnd(m_graphicDrag.strTag, m_graphicDrag.rc);
             m_nCurMouseState = MOUSE_STATE_IDLE;
             Invalidate();
         }
