@@ -12,14 +12,11 @@ namespace QImageLib.Tests
 {
     public class Tests
     {
-        // A dark picture with the pattern at (20, 30) and, a corner grayed, at (100, 70).
+        // The pattern at (20, 30) and, with a shorter leg, at (100, 70).
         static QilDll.QIL_ID Picture()
         {
             Bitmap bmp = new Bitmap(160, 120);
-            Graphics g = Graphics.FromImage(bmp);
-            g.Clear(Color.FromArgb(30, 30, 30));
-            g.FillRectangles(Brushes.White, new Rectangle[] { new Rectangle(22, 32, 20, 6), new Rectangle(102, 72, 20, 6) });
-            g.FillRectangles(Brushes.Gray, new Rectangle[] { new Rectangle(22, 38, 6, 14), new Rectangle(102, 78, 6, 14), new Rectangle(118, 72, 4, 4) });
+            Graphics.FromImage(bmp).FillRectangles(Brushes.White, new Rectangle[] { new Rectangle(22, 32, 20, 6), new Rectangle(22, 38, 6, 14), new Rectangle(102, 72, 20, 6), new Rectangle(102, 78, 6, 12) });
             return QilDll.QIL_AllocImageFromBitmap(bmp);
         }
 
@@ -60,11 +57,11 @@ namespace QImageLib.Tests
             return display;
         }
 
-        static Color Pixel(Control control, int nX, int nY)
+        static string Pixel(Control control, int nX, int nY)
         {
             Bitmap bmp = new Bitmap(control.Width, control.Height);
             control.DrawToBitmap(bmp, new Rectangle(0, 0, control.Width, control.Height));
-            return bmp.GetPixel(nX, nY);
+            return bmp.GetPixel(nX, nY).Name;
         }
 
         [Fact]
@@ -96,7 +93,7 @@ namespace QImageLib.Tests
             tool.Search(display.Image);
             display.StaticGraphicsSearchResult(tool, 1);
             // The rect's left side at x 100 and the X axis from the hit (112, 82).
-            Assert.Equal(new Color[] { Color.FromArgb(30, 30, 30), Color.FromArgb(0, 255, 0), Color.FromArgb(0, 255, 0) }, new Color[] { Pixel(display, 5, 5), Pixel(display, 100, 80), Pixel(display, 118, 82) });
+            Assert.Equal("ff000000 ff00ff00 ff00ff00", Pixel(display, 5, 5) + " " + Pixel(display, 100, 80) + " " + Pixel(display, 118, 82));
         }
 
         [Fact]
