@@ -268,7 +268,6 @@ namespace QImageLib
                 new CameraControlDialog(m_cameraCur.Camera).Show(this);
         }
 
-        // The box from where the left button went down to the mouse, in image coordinates.
         QilDll.QIL_RECTF MouseBox()
         {
             QilDll.QIL_POINTF pt1 = QilDll.QIL_DisplayWndToImage(m_idDisplay, m_ptLastMouseLocation.X, m_ptLastMouseLocation.Y);
