@@ -113,8 +113,7 @@ namespace QImageLib
             buttonCancel.Left = (this.Width / 2) + 30;
         }
 
-        // Reads the box back, then sets the camera scale to the typed size over the box size; a
-        // number that does not parse, or no camera, keeps the form open.
+        // The typed size over the box's, as the camera scale; a bad number or no camera keeps the form open.
         private void buttonOK_Click(object sender, EventArgs e)
         {
             try

@@ -8,7 +8,6 @@ namespace QImageLib
         QilDll.QIL_ID m_toolId = QilDll.QIL_AllocCalibrateTool();
 
         public QilDll.QIL_ID ToolId { get { return m_toolId; } }
-        // Origin X, Y and scale X, Y in the engine.
         internal double[] Param { get { return QilDll.QIL_CalibrateToolParam(m_toolId); } }
         public double OriginX { get { return Param[0]; } set { Param[0] = value; } }
         public double OriginY { get { return Param[1]; } set { Param[1] = value; } }

@@ -11,7 +11,6 @@ namespace QImageLib
         private void InitializeComponent()
         {
             string[] strTitles = { QLangFile.Str("ORIGINX", "Origin X"), QLangFile.Str("ORIGINY", "Origin Y"), QLangFile.Str("SCALEX", "Scale X"), QLangFile.Str("SCALEY", "Scale Y") };
-            // Docked to the top last first, so they stand in order.
             for (int i = 3; i >= 0; i--)
             {
                 this.cqLabelTextBoxes[i] = new CQLabelTextBox { Dock = DockStyle.Top, TitleText = strTitles[i] };

@@ -13,7 +13,7 @@ namespace QImageLib
             InitializeComponent();
         }
 
-        // Setting it shows the tool's values; each edit is then written into the tool.
+        // Shows the tool's values and writes each edit into it.
         public QilCalibrateTool CalibrateTool
         {
             get { return m_toolCalibrate; }
@@ -26,7 +26,7 @@ namespace QImageLib
             }
         }
 
-        // Shows or hides the scale fields, the ones in real units.
+        // Shows the scale fields, in real units.
         public bool ShowRealParam
         {
             get { return m_bShowRealParam; }

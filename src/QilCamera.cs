@@ -17,7 +17,7 @@ namespace QImageLib
             Camera.StartCapture();
         }
 
-        // The next frame, as a new engine image that the caller frees.
+        // The next frame, as an engine image for the caller to free.
         public QilDll.QIL_ID Grab()
         {
             using (Bitmap bmp = Camera.RetrieveBuffer())

@@ -275,7 +275,7 @@ namespace QImageLib
             return new QilDll.QIL_RECTF { x = Math.Min(pt1.x, pt2.x), y = Math.Min(pt1.y, pt2.y), w = Math.Abs(pt2.x - pt1.x), h = Math.Abs(pt2.y - pt1.y) };
         }
 
-        // A left drag moves the interactive rect it starts on, else picks a box (EnableBoxPick) or pans.
+        // A left drag moves the tagged rect it starts on, else picks a box or pans.
         private void QilDisplay_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)

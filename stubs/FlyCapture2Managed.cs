@@ -13,7 +13,7 @@ namespace FlyCapture2Managed
         public void StopCapture() { }
         public void Disconnect() { }
 
-        // The next 640 x 480 frame: a white disc that moves a little each frame, on gray.
+        // A white disc that moves on gray.
         public Bitmap RetrieveBuffer()
         {
             Bitmap bmp = new Bitmap(640, 480);

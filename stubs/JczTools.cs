@@ -1,5 +1,4 @@
-// Stand-in for the JczTools library, which can't be had here: the language file, the struct to
-// bytes copy and the label-textbox control, with only the members that QImageLib calls.
+// Stand-in for the JczTools library, which can't be had here: the members that QImageLib calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,7 +62,6 @@ namespace JczTools.QControl
         public event EventHandler ValueChanged { add { m_textBox.TextChanged += value; } remove { m_textBox.TextChanged -= value; } }
         public void SetValue(double dValue) { m_textBox.Text = dValue.ToString(); }
 
-        // The typed number; a FormatException when the text is none.
         public double GetValue() { return double.Parse(m_textBox.Text); }
     }
 }

@@ -92,7 +92,7 @@ namespace QImageLib.Tests
             QilSearchPatternTool tool = Trained();
             tool.Search(display.Image);
             display.StaticGraphicsSearchResult(tool, 1);
-            // The rect's left side at x 100 and the X axis from the hit (112, 82).
+            // The rect's side at x 100, the X axis from the hit (112, 82).
             Assert.Equal("ff000000 ff00ff00 ff00ff00", Pixel(display, 5, 5) + " " + Pixel(display, 100, 80) + " " + Pixel(display, 118, 82));
         }
 
