@@ -28,7 +28,11 @@ static class Program
         QilCamera camera = new QilCamera();
         camera.Connect(0);
         Button buttonCor = new Button { Text = "Camera correction", Dock = DockStyle.Bottom }, buttonCali = new Button { Text = "Calibrate tool", Dock = DockStyle.Bottom };
-        buttonCor.Click += (s, e) => Console.WriteLine(new FormCameraCor { Camera = camera, ToolCalibrate = toolCalibrate, m_dSelRectX = rc.x, m_dSelRectY = rc.y, m_dSelRectWidth = rc.w, m_dSelRectHeight = rc.h }.ShowDialog() + " " + camera.ScaleX);
+        buttonCor.Click += (s, e) =>
+        {
+            using (FormCameraCor dlg = new FormCameraCor { Camera = camera, ToolCalibrate = toolCalibrate, m_dSelRectX = rc.x, m_dSelRectY = rc.y, m_dSelRectWidth = rc.w, m_dSelRectHeight = rc.h })
+                Console.WriteLine(dlg.ShowDialog() + " " + camera.ScaleX);
+        };
         buttonCali.Click += (s, e) => Console.WriteLine(new FormCalibrateTool { Tool = toolCalibrate }.ShowDialog() + " " + toolCalibrate.ScaleX);
         Form form = new Form { ClientSize = new Size(640, 540), Controls = { display, buttonCor, buttonCali } };
         form.Shown += (s, e) =>
