@@ -113,7 +113,7 @@ namespace QImageLib
             buttonCancel.Left = (this.Width / 2) + 30;
         }
 
-        // The typed size over the box's, as the camera scale; a bad number or no camera keeps the form open.
+        // A bad number or no camera keeps the form open.
         private void buttonOK_Click(object sender, EventArgs e)
         {
             try

@@ -300,11 +300,10 @@ namespace QImageLib
             if (!m_bMouseDragStart)
                 return;
             m_ptCurrMouseLocation = e.Location;
-            QilDll.QIL_RECTF rc = MouseBox();
             if (m_nCurMouseState == MOUSE_STATE_PAN)
                 QilDll.QIL_DisplayZoomAt(m_idDisplay, m_ptOldWndImageOrigin, e.X - m_ptLastMouseLocation.X, e.Y - m_ptLastMouseLocation.Y, 1.0);
             else if (m_nCurMouseState != MOUSE_STATE_DRAG)
-                QilDll.QIL_DisplaySetDragBox(m_idDisplay, rc);
+                QilDll.QIL_DisplaySetDragBox(m_idDisplay, MouseBox());
             else
             {
                 m_graphicDrag.rc.x += pt.x - ptPrev.x;

@@ -426,7 +426,7 @@ namespace QImageLib
             pt = (QilPatternType)nType;
         }
 
-        // The rect moved as the hit moved the train origin; the hit's angle is added to dAngle.
+        // The rect moved with the hit's origin; the hit's angle is added to dAngle.
         public QilDll.QIL_RECTF GetResultMapRect(int nIndex, QilDll.QIL_RECTF rc, ref double dAngle)
         {
             QilDll.CQilSearchResult rlt = GetResult(nIndex);

@@ -81,6 +81,10 @@ namespace QImageLib.Tests
             tool.SaveParamToFile("tool.qsp");
             Assert.True(loaded.LoadParamFromFile("tool.qsp"));
             Assert.Equal("Cross 32,42 112,82 ", loaded.PatternType + " " + Hits(loaded));
+            loaded.SaveParamToFile("tool2.qsp");
+            Assert.Equal(File.ReadAllBytes("tool.qsp"), File.ReadAllBytes("tool2.qsp"));
+            new QilSearchPatternTool().SaveParamToFile("tool.qsp");
+            Assert.True(new FileInfo("tool.qsp").Length < 400);
             File.WriteAllBytes("tool.qsp", new byte[300]);
             Assert.False(loaded.LoadParamFromFile("tool.qsp"));
         }
