@@ -79,17 +79,16 @@ namespace QImageLib
                 }
                 buttonCali.Visible = (null != m_toolCalibrate) && (m_toolCalibrate.ToolId != QilDll.QIL_ID.Q_INVALID);
                 
-                // The box is converted from pixels to real units by the camera scale, e.g. 200 px
-                // at 0.05 gives 10. This runs before the null check, so a null camera throws here
-                // and the rest of the try block is skipped.
-                double dw = m_camera.ScaleX * m_dSelRectWidth;
-                double dh = m_camera.ScaleY * m_dSelRectHeight;
-                cqLabelTextBox1.SetValue(dw);
-                cqLabelTextBox2.SetValue(dh);
-
                 // Live view and the red interactive box are only set up when a camera is present.
                 if(null != m_camera)
                 {
+                    // The box is converted from pixels to real units by the camera scale, e.g. 200 px
+                    // at 0.05 gives 10.
+                    double dw = m_camera.ScaleX * m_dSelRectWidth;
+                    double dh = m_camera.ScaleY * m_dSelRectHeight;
+                    cqLabelTextBox1.SetValue(dw);
+                    cqLabelTextBox2.SetValue(dh);
+
                     qilDisplay1.Camera = m_camera;
                     qilDisplay1.StartLive();
                     qilDisplay1.StaticGraphicsClear();
@@ -106,7 +105,10 @@ namespace QImageLib
                     qilDisplay1.ZoomFit();
                 }
             }
-            catch { }
+            catch(Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
             // The buttons sit 30 px either side of the form's centre; this runs even if setup
             // above failed.
             buttonOK.Left = (this.Width/2) - buttonOK.Width - 30 ;

@@ -215,6 +215,7 @@ namespace QImageLib
             if (m_toolId == QilDll.QIL_ID.Q_INVALID)
                 return false;
 
+            FileStream fs = null;
             try
             {
                 SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
@@ -268,7 +269,7 @@ namespace QImageLib
                 else
                     head.nOffsetTrainImage = 0;
                 byte[] btwriteHead = QConvert.StructToBytes(head);
-                FileStream fs = File.Open(strFile, FileMode.Create);
+                fs = File.Open(strFile, FileMode.Create);
                 fs.Write(btwriteHead, 0, btwriteHead.Length);
                 btwriteHead = QConvert.StructToBytes(ptp);
                 fs.Write(btwriteHead, 0, btwriteHead.Length);
@@ -295,8 +296,8 @@ namespace QImageLib
             }
             catch(Exception ex)
             {
-                // Any failure is shown to the user and reported as false; the stream is not closed
-                // on this path.
+                // Any failure is shown to the user and reported as false.
+                fs?.Close();
                 MessageBox.Show(ex.ToString());
                 return false;
             }
@@ -311,11 +312,12 @@ namespace QImageLib
         {
             if (m_toolId == QilDll.QIL_ID.Q_INVALID)
                 return false;
+            FileStream fs = null;
             try
             {
                 SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
                 byte[] btreadHead = new byte[Marshal.SizeOf(head)];
-                FileStream fs = File.Open(strFile, FileMode.Open);
+                fs = File.Open(strFile, FileMode.Open);
                 fs.Read(btreadHead, 0, btreadHead.Length);
                 head = (SearchToolParamFileHead)(QConvert.BytesToStruct(btreadHead, typeof(SearchToolParamFileHead)));
                 if (head.nVersion != 1000)
@@ -379,11 +381,9 @@ namespace QImageLib
                     QilDll.QIL_ReadContourFromFile(ref idc, fs);
                     // Train runs before the stored contour is set, so the loaded contour takes the
                     // place of the one produced by training.
+                    Train();
                     if (idc != QilDll.QIL_ID.Q_INVALID)
-                    {
-                        Train();
                         SetTrainEdgeContour(idc);
-                    }
                 }
                 else
                     Train();
@@ -392,6 +392,7 @@ namespace QImageLib
             }
             catch(Exception ex)
             {
+                fs?.Close();
                 MessageBox.Show(ex.ToString());
                 return false;
             }
