@@ -431,8 +431,9 @@ namespace QImageLib
         public QilDll.QIL_RECTF GetResultMapRect(int nIndex, QilDll.QIL_RECTF rc, ref double dAngle)
         {
             QilDll.CQilSearchResult rlt = GetResult(nIndex);
+            QilDll.QIL_POINTF pt = QilDll.QIL_SearchToolTrainOrigin(m_toolId).pt;
             dAngle += rlt.fAngle;
-            return new QilDll.QIL_RECTF { x = rc.x + rlt.fOriginX - QilDll.QIL_SearchToolTrainOrigin(m_toolId).pt.x, y = rc.y + rlt.fOriginY - QilDll.QIL_SearchToolTrainOrigin(m_toolId).pt.y, w = rc.w, h = rc.h };
+            return new QilDll.QIL_RECTF { x = rc.x + rlt.fOriginX - pt.x, y = rc.y + rlt.fOriginY - pt.y, w = rc.w, h = rc.h };
         }
     };
 }
