@@ -41,7 +41,7 @@ namespace QImageLib
         public const int MOUSE_STATE_PICKBOX = 4;
         int m_nCurMouseState;
 
-        #region Fileds
+        #region Fields
         bool m_bEnableMouseZoom;
         bool m_bMouseDragStart;
         Point m_ptLastMouseLocation;
