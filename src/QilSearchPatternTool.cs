@@ -268,11 +268,11 @@ namespace QImageLib
                     head.nOffsetTrainImage = Marshal.SizeOf(head) + Marshal.SizeOf(ptp);
                 else
                     head.nOffsetTrainImage = 0;
-                byte[] btwriteHead = QConvert.StructToBytes(head);
+                byte[] btWrite = QConvert.StructToBytes(head);
                 fs = File.Open(strFile, FileMode.Create);
-                fs.Write(btwriteHead, 0, btwriteHead.Length);
-                btwriteHead = QConvert.StructToBytes(ptp);
-                fs.Write(btwriteHead, 0, btwriteHead.Length);
+                fs.Write(btWrite, 0, btWrite.Length);
+                btWrite = QConvert.StructToBytes(ptp);
+                fs.Write(btWrite, 0, btWrite.Length);
                 if (idTemp != QilDll.QIL_ID.Q_INVALID)
                 {
                     QilDll.QIL_SaveImageToFile(idTemp, fs);
@@ -285,8 +285,8 @@ namespace QImageLib
                     long offset = fs.Position;
                     head.nOffsetTrainContour = (int)offset;
                     fs.Seek(0, SeekOrigin.Begin);
-                    btwriteHead = QConvert.StructToBytes(head);
-                    fs.Write(btwriteHead, 0, btwriteHead.Length);
+                    btWrite = QConvert.StructToBytes(head);
+                    fs.Write(btWrite, 0, btWrite.Length);
                     fs.Seek(offset, SeekOrigin.Begin);
                     QilDll.QIL_SaveContourToFile(GetTrainEdgeContour(), fs);
                 }
@@ -316,10 +316,10 @@ namespace QImageLib
             try
             {
                 SearchToolParamFileHead head = new SearchToolParamFileHead(1000);
-                byte[] btreadHead = new byte[Marshal.SizeOf(head)];
+                byte[] btRead = new byte[Marshal.SizeOf(head)];
                 fs = File.Open(strFile, FileMode.Open);
-                fs.Read(btreadHead, 0, btreadHead.Length);
-                head = (SearchToolParamFileHead)(QConvert.BytesToStruct(btreadHead, typeof(SearchToolParamFileHead)));
+                fs.Read(btRead, 0, btRead.Length);
+                head = (SearchToolParamFileHead)(QConvert.BytesToStruct(btRead, typeof(SearchToolParamFileHead)));
                 if (head.nVersion != 1000)
                 {
                     fs.Close();
@@ -365,10 +365,10 @@ namespace QImageLib
                 if (head.nOffsetPatternParam > 0)
                 {
                     ptp = new SearchToolPatternParam();
-                    btreadHead = new byte[Marshal.SizeOf(ptp)];
+                    btRead = new byte[Marshal.SizeOf(ptp)];
                     fs.Seek(head.nOffsetPatternParam, SeekOrigin.Begin);
-                    fs.Read(btreadHead, 0, btreadHead.Length);
-                    ptp = (SearchToolPatternParam)(QConvert.BytesToStruct(btreadHead, typeof(SearchToolPatternParam)));
+                    fs.Read(btRead, 0, btRead.Length);
+                    ptp = (SearchToolPatternParam)(QConvert.BytesToStruct(btRead, typeof(SearchToolPatternParam)));
                     SetPatternParam(ptp.PatternType, ptp.m_ptBase, ptp.m_dParam1, ptp.m_dParam2, ptp.m_dParam3, ptp.m_dParam4);
                 }
                 else
@@ -377,7 +377,7 @@ namespace QImageLib
                 if (head.nOffsetTrainContour > 0)
                 {
                     fs.Seek(head.nOffsetTrainContour, SeekOrigin.Begin);
-                    QilDll.QIL_ID idc = QilDll.QIL_ID.Q_INVALID; ;
+                    QilDll.QIL_ID idc = QilDll.QIL_ID.Q_INVALID;
                     QilDll.QIL_ReadContourFromFile(ref idc, fs);
                     // Train runs before the stored contour is set, so the loaded contour takes the
                     // place of the one produced by training.
