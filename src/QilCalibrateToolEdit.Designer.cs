@@ -11,7 +11,7 @@ namespace QImageLib
         private void InitializeComponent()
         {
             string[] strTitles = { QLangFile.Str("ORIGINX", "Origin X"), QLangFile.Str("ORIGINY", "Origin Y"), QLangFile.Str("SCALEX", "Scale X"), QLangFile.Str("SCALEY", "Scale Y") };
-            for (int i = 3; i >= 0; i--)
+            for (int i = cqLabelTextBoxes.Length - 1; i >= 0; i--)
             {
                 this.cqLabelTextBoxes[i] = new CQLabelTextBox { Dock = DockStyle.Top, TitleText = strTitles[i] };
                 this.cqLabelTextBoxes[i].ValueChanged += new System.EventHandler(this.cqLabelTextBox_ValueChanged);

@@ -20,7 +20,7 @@ namespace QImageLib
             set
             {
                 m_toolCalibrate = null;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < cqLabelTextBoxes.Length; i++)
                     cqLabelTextBoxes[i].SetValue(value.Param[i]);
                 m_toolCalibrate = value;
             }
@@ -37,7 +37,7 @@ namespace QImageLib
         {
             try
             {
-                for (int i = 0; i < 4 && null != m_toolCalibrate; i++)
+                for (int i = 0; i < cqLabelTextBoxes.Length && null != m_toolCalibrate; i++)
                     m_toolCalibrate.Param[i] = cqLabelTextBoxes[i].GetValue();
             }
             catch { }
